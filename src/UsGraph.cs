@@ -227,7 +227,8 @@ namespace Graph
         }
         public void Lines(PointF[] p)
         {
-
+            for (int i = 1; i < p.Length; i++)
+                Line(p[i - 1], p[i], ForeColor);
         }
         public void Axis(PointF p0, PointF p1, Color color)
         {
@@ -356,8 +357,8 @@ namespace Graph
 
         private void UsGraph_ClientSizeChanged(object sender, EventArgs e)
         {
-            // Resizing calls updateGraph without setting _needsUpdate, so the grid bitmap keeps
-            // its old size and scale. Only the drawing layer is recreated.
+            // The grid bitmap is sized and scaled to the control, so a resize rebuilds it too.
+            _needsUpdate = true;
             updateGraph();
         }
 
