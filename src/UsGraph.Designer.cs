@@ -17,6 +17,13 @@ namespace Graph
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                _gr.Dispose();
+                _bm.Dispose();
+                _grGrid.Dispose();
+                _bmGrid.Dispose();
+            }
             base.Dispose(disposing);
         }
 

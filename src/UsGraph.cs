@@ -181,26 +181,29 @@ namespace Graph
         }
         void updateGraph()
         {
+            // A Bitmap cannot have a zero Width or Height, as while the control is laid out or
+            // minimised, so the change waits for the next resize to a visible size.
+            if (Width == 0 || Height == 0) return;
             // A pending change drops the cached grid bitmap so it is rebuilt below with the new
             // settings or size. Without this, only the first grid would ever be drawn.
             if (_needsUpdate)
             {
                 _needsUpdate = false;
                 if (_grGrid != null) _grGrid.Dispose();
+                if (_bmGrid != null) _bmGrid.Dispose();
                 _bmGrid = null;
             }
             if (_bmGrid == null)
             {
-                // Bitmap throws when Width or Height is zero, for example while the control is
-                // being laid out or is minimised.
                 _bmGrid = new Bitmap(Width, Height);
                 _grGrid = Graphics.FromImage(_bmGrid);
                 drawGrid();
             }
             // The drawing layer is always replaced with a new blank bitmap. Anything drawn with
             // Line, Axis or Legend is lost on every property change or resize.
-            _bm = new Bitmap(Width, Height);
             if (_gr != null) _gr.Dispose();
+            if (_bm != null) _bm.Dispose();
+            _bm = new Bitmap(Width, Height);
             _gr = Graphics.FromImage(_bm);
         }
         public void Clear()
@@ -264,11 +267,11 @@ namespace Graph
             float lsb = (float)(Size.Width / (XMax - XMin));
             float[] patternx = new float[2]; patternx[0] = 1;
             // Dash is 1 px on and lsb*2-1 px off, so with lsb = 10 one dot repeats every 20 px,
-            // which is every 2 data units. If lsb is below 1, the gap is zero or negative.
-            patternx[1] = lsb*2-1;
+            // which is every 2 data units. If lsb is below 1, the gap stays 1 px, as close as dots go.
+            patternx[1] = Math.Max(lsb*2-1, 1);
             float lsb2 = (float)(Size.Height / (YMax - YMin));
             float[] patterny = new float[2]; patterny[0] = 1;
-            patterny[1] = lsb2*2-1;
+            patterny[1] = Math.Max(lsb2*2-1, 1);
 
             // _screenRect and _dataRect are set only here, so Line, Axis and Legend rely on
             // drawGrid having run since the last change.

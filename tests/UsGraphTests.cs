@@ -113,6 +113,12 @@ namespace Graph.Tests
             b = Painted(g);
             Assert.Equal(200, Count(b, new Rectangle(0, 90, 200, 1), Red));
             Assert.Equal(200, Count(b, new Rectangle(10, 0, 1, 200), Red));
+            // Independent with more than two data units a pixel across: the dots still lie on the rows.
+            g.Style = UsGraph.GridStyle.Independent;
+            g.XMin = -300;
+            g.XMax = 300;
+            b = Painted(g);
+            Assert.InRange(Count(b, new Rectangle(0, 90, 200, 1), Red), 1, 199);
         }
 
         [Fact]
@@ -209,6 +215,9 @@ namespace Graph.Tests
         {
             // NewGraph sets its properties at the default size, then enlarges it, as designer code does.
             UsGraph g = NewGraph();
+            // Minimised and restored: a zero size on the way.
+            g.Size = Size.Empty;
+            g.Size = new Size(200, 200);
             g.Line(new PointF(-10, 0), new PointF(10, 0), Color.Blue);
             Bitmap b = Painted(g);
             Assert.True(Count(b, new Rectangle(100, 120, 100, 80), Red) > 0);
