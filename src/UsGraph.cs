@@ -264,14 +264,15 @@ namespace Graph
             Pen p = new Pen(GridColor);
 
             // draw dashed grid
-            float lsb = Size.Width / (XMax - XMin);
+            float pixelsPerXUnit = Size.Width / (XMax - XMin);
             float[] patternx = new float[2]; patternx[0] = 1;
-            // Dash is 1 px on and lsb*2-1 px off, so with lsb = 10 one dot repeats every 20 px,
-            // which is every 2 data units. If lsb is below 1, the gap stays 1 px, as close as dots go.
-            patternx[1] = Math.Max(lsb*2-1, 1);
-            float lsb2 = Size.Height / (YMax - YMin);
+            // Dash is 1 px on and pixelsPerXUnit*2-1 px off, so with pixelsPerXUnit = 10 one dot
+            // repeats every 20 px, which is every 2 data units. If pixelsPerXUnit is below 1, the
+            // gap stays 1 px, as close as dots go.
+            patternx[1] = Math.Max(pixelsPerXUnit*2-1, 1);
+            float pixelsPerYUnit = Size.Height / (YMax - YMin);
             float[] patterny = new float[2]; patterny[0] = 1;
-            patterny[1] = Math.Max(lsb2*2-1, 1);
+            patterny[1] = Math.Max(pixelsPerYUnit*2-1, 1);
 
             // _screenRect and _dataRect are set only here, so Line, Axis and Legend rely on
             // drawGrid having run since the last change.
